@@ -122,6 +122,14 @@ namespace QuareNex.Wrapper.Wrapper
          method(data);
       });
     }
+
+    /// <summary>
+    /// The engine method that method picks from target, or null while target is not set.
+    /// </summary>
+    public static Action<string> MethodOf<T>(T target, Func<T, Action<string>> method) where T : class
+    {
+      return target == null ? null : method(target);
+    }
     #endregion
   }
 }

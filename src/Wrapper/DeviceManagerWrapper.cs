@@ -130,6 +130,20 @@ namespace QuareNex.Wrapper.Wrapper
     }
 
     /// <summary>
+    /// Makes DeviceWrapper the device's delegate, so the device's events reach the engine.
+    /// </summary>
+    public void DeviceDidAppear(IDevice device)
+    {
+      device.AddDelegate(DeviceWrapper);
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityDeviceManagerDelegate, d => d.DeviceDidAppear), device);
+    }
+
+    public void DeviceDidChangeState(IDevice device)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityDeviceManagerDelegate, d => d.DeviceDidChangeState), device);
+    }
+
+    /// <summary>
     /// Serializes the device to JSON on the calling thread; only the engine method runs on the main
     /// thread.
     /// </summary>

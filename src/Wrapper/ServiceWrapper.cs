@@ -206,6 +206,61 @@ namespace QuareNex.Wrapper.Wrapper
 
     #region IServiceDelegate Implementation
 
+    public void DidUpdateValueData(IService service, byte[] oldValue, byte[] newValue)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateValueData), wrapperSerialization.SerializeServiceValueDataChange(service, oldValue, newValue));
+    }
+
+    public void DidUpdateInputFormat(IService service, InputFormat oldFormat, InputFormat newFormat)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateInputFormat), wrapperSerialization.SerializeServiceInputFormatChange(service, oldFormat, newFormat));
+    }
+
+    public void DidUpdateColor(IRgbLight rgbLight, Color oldColor, Color newColor)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateColor), wrapperSerialization.SerializeServiceColorChange(rgbLight, oldColor, newColor));
+    }
+
+    public void DidUpdateColorIndex(IRgbLight rgbLight, int oldIndex, int newIndex)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateColorIndex), wrapperSerialization.SerializeServiceColorIndexChange(rgbLight, oldIndex, newIndex));
+    }
+
+    public void DidUpdateDirection(ITiltSensor sensor, TiltSensorDirection oldDirection, TiltSensorDirection newDirection)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateDirection), wrapperSerialization.SerializeServiceDirectionChange(sensor, oldDirection, newDirection));
+    }
+
+    public void DidUpdateAngle(ITiltSensor sensor, TiltSensorAngle oldAngle, TiltSensorAngle newAngle)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateAngle), wrapperSerialization.SerializeServiceAngleChange(sensor, oldAngle, newAngle));
+    }
+
+    public void DidUpdateCrash(ITiltSensor sensor, TiltSensorCrash oldCrash, TiltSensorCrash newCrash)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateCrash), wrapperSerialization.SerializeServiceCrashChange(sensor, oldCrash, newCrash));
+    }
+
+    public void DidUpdateDistance(IMotionSensor sensor, float oldDistance, float newDistance)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateDistance), wrapperSerialization.SerializeServiceDistanceChange(sensor, oldDistance, newDistance));
+    }
+
+    public void DidUpdateCount(IMotionSensor sensor, int count)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateCount), wrapperSerialization.SerializeServiceCountChange(sensor, count));
+    }
+
+    public void DidUpdateMilliVolts(IVoltageSensor sensor, float milliVolts)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateMilliVolts), wrapperSerialization.SerializeServiceVoltageChange(sensor, milliVolts));
+    }
+
+    public void DidUpdateMilliAmp(ICurrentSensor sensor, float milliAmp)
+    {
+      InvokeUnityMethod(UnityInvoker.MethodOf(UnityServiceDelegate, d => d.DidUpdateMilliAmp), wrapperSerialization.SerializeServiceCurrentChange(sensor, milliAmp));
+    }
+
     /// <summary>
     /// Turns the event data into one JSON string, which the engine method then receives on the main
     /// thread.

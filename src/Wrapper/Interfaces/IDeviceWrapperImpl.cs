@@ -1,0 +1,8 @@
+using QuareNex.Device;
+
+namespace QuareNex.Wrapper.Interfaces
+{
+  public interface IDeviceWrapperImpl : IDeviceDelegate
+  {
+  }
+}

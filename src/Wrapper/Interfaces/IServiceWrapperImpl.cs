@@ -1,0 +1,8 @@
+using QuareNex.Service;
+
+namespace QuareNex.Wrapper.Interfaces
+{
+  public interface IServiceWrapperImpl : IServiceDelegate
+  {
+  }
+}
