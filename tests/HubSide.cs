@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using LEGODeviceUnitySDK;
 using Newtonsoft.Json.Linq;
+using QuareNex.Logging;
 using Xunit;
 
 // The plug-in's logger and engine dispatcher are static, so tests run one at a time.
@@ -14,24 +15,23 @@ using Xunit;
 namespace QuareNex.Tests
 {
   /// <summary>
-  /// A socat pty pair with the plug-in on one end, as the engine creates it, and the test playing
-  /// the hub on the other; records the engine callbacks.
+  /// The plug-in as the engine creates it, on one end of a socat pty pair, with the test playing
+  /// the hub on the other end; records the engine callbacks and the engine log.
   /// </summary>
   public sealed class HubSide : IDisposable
   {
-    private const int TimeoutMs = 5000;
     private readonly Process socat;
     private readonly StreamWriter writer;
-    private readonly BlockingCollection<String> received = new BlockingCollection<String>();
+    private readonly BlockingCollection<String> sent = new BlockingCollection<String>();
     private readonly BlockingCollection<String> callbacks = new BlockingCollection<String>();
-
-    public global::QuareNex.Wrapper.QuareNex App { get; private set; }
+    private readonly StringWriter log = new StringWriter();
+    private readonly TextWriter standardError = Console.Error;
 
     public HubSide()
     {
       var path = Path.Combine(Path.GetTempPath(), "quarenex-test-" + Guid.NewGuid().ToString("N"));
       socat = Process.Start("socat", $"pty,raw,echo=0,link={path}-app pty,raw,echo=0,link={path}-hub");
-      for (int i = 0; i < 100 && !(File.Exists(path + "-app") && File.Exists(path + "-hub")); i++)
+      for (int i = 0; i < 100 && !File.Exists(path + "-hub"); i++)
       {
         Thread.Sleep(50);
       }
@@ -42,14 +42,16 @@ namespace QuareNex.Tests
         {
           for (String line; (line = reader.ReadLine()) != null;)
           {
-            received.Add(line);
+            sent.Add(line);
           }
         }
         catch (IOException)
         {
+          // socat is gone: the test is over.
         }
       }) { IsBackground = true }.Start();
       writer = new StreamWriter(new FileStream(path + "-hub", FileMode.Open, FileAccess.Write)) { AutoFlush = true, NewLine = "\n" };
+      Console.SetError(log);
 
       App = new global::QuareNex.Wrapper.QuareNex(path + "-app", action => action());
       App.DeviceManagerWrapper.UnityDeviceManagerDelegate = Recorder.Create<ILEGODeviceManagerNativeDelegate>(callbacks);
@@ -57,9 +59,13 @@ namespace QuareNex.Tests
       App.ServiceWrapper.UnityServiceDelegate = Recorder.Create<ILEGOServiceNativeDelegate>(callbacks);
     }
 
-    /// <summary>
-    /// Sends a line as the hub.
-    /// </summary>
+    public global::QuareNex.Wrapper.QuareNex App { get; private set; }
+
+    public String Log
+    {
+      get { return log.ToString(); }
+    }
+
     public void Send(String line)
     {
       writer.WriteLine(line);
@@ -70,9 +76,9 @@ namespace QuareNex.Tests
     /// </summary>
     public void Expect(String line)
     {
-      String sent;
-      Assert.True(received.TryTake(out sent, TimeoutMs), "no line sent, expected " + line);
-      Assert.Equal(line, sent);
+      String next;
+      Assert.True(sent.TryTake(out next, 5000), "nothing sent, expected " + line);
+      Assert.Equal(line, next);
     }
 
     /// <summary>
@@ -81,53 +87,59 @@ namespace QuareNex.Tests
     public JObject Next(String callback)
     {
       String call;
-      Assert.True(callbacks.TryTake(out call, TimeoutMs), "no callback, expected " + callback);
-      var parts = call.Split(' ', 2);
-      Assert.Equal(callback, parts[0]);
-      return JObject.Parse(parts[1]);
+      Assert.True(callbacks.TryTake(out call, 5000), "no callback, expected " + callback);
+      Assert.Equal(callback, call.Split(' ')[0]);
+      return JObject.Parse(call.Substring(callback.Length + 1));
     }
 
     /// <summary>
-    /// Asserts that no engine callback comes within a short while.
+    /// Expects the INPUT line and answers it with its FORMAT, revision 1.
     /// </summary>
-    public void NoCallback()
+    public JObject Confirm(String input)
     {
-      String call;
-      Assert.False(callbacks.TryTake(out call, 300), "unexpected callback " + call);
+      Expect(input);
+      Send("FORMAT" + input.Substring("INPUT".Length) + " 1");
+      return Next("DidUpdateInputFormat");
     }
 
     /// <summary>
-    /// Lets the plug-in see hub1 and connects it with the IO the lines name, answering the default
-    /// formats; leaves no callback or sent line behind.
+    /// Scans until hub1 appears.
     /// </summary>
-    public void Connect(params String[] attachedLines)
+    public void Appear()
     {
       App.DeviceManagerWrapper.Scan();
       Expect("SCAN");
       Send("DEVICE hub1 1 3 0 Hub One");
       Next("DeviceDidAppear");
+    }
+
+    /// <summary>
+    /// Connects hub1 with the IO that each ATTACHED line names; inputs are its default INPUT lines,
+    /// confirmed in turn.
+    /// </summary>
+    public void Connect(String[] attached, params String[] inputs)
+    {
+      Appear();
       App.DeviceManagerWrapper.ConnectToDevice("hub1");
       Expect("CONNECT hub1");
       Send("CONNECTED hub1 1.0 2.0 3.0 Maker");
       Next("DeviceDidChangeState");
       Next("DeviceDidChangeState");
-      foreach (var line in attachedLines)
+      foreach (var line in attached)
       {
         Send(line);
         Next("DidAddService");
-        var type = line.Split(' ')[4];
-        if (type != "1" && type != "5")
-        {
-          String input;
-          Assert.True(received.TryTake(out input, TimeoutMs), "no INPUT for " + line);
-          Send("FORMAT" + input.Substring("INPUT".Length) + " 1");
-          Next("DidUpdateInputFormat");
-        }
+      }
+      foreach (var input in inputs)
+      {
+        Confirm(input);
       }
     }
 
     public void Dispose()
     {
+      SdkLogger.DefaultLogger.LogLevel = LoggerLevel.Info;
+      Console.SetError(standardError);
       App.Dispose();
       socat.Kill();
       socat.WaitForExit();
