@@ -20,6 +20,7 @@ namespace QuareNex.Tests
   /// </summary>
   public sealed class HubSide : IDisposable
   {
+    private readonly String path = Path.Combine(Path.GetTempPath(), "quarenex-test-" + Guid.NewGuid().ToString("N"));
     private readonly Process socat;
     private readonly StreamWriter writer;
     private readonly BlockingCollection<String> sent = new BlockingCollection<String>();
@@ -29,7 +30,6 @@ namespace QuareNex.Tests
 
     public HubSide()
     {
-      var path = Path.Combine(Path.GetTempPath(), "quarenex-test-" + Guid.NewGuid().ToString("N"));
       socat = Process.Start("socat", $"pty,raw,echo=0,link={path}-app pty,raw,echo=0,link={path}-hub");
       for (int i = 0; i < 100 && !File.Exists(path + "-hub"); i++)
       {
@@ -143,6 +143,8 @@ namespace QuareNex.Tests
       App.Dispose();
       socat.Kill();
       socat.WaitForExit();
+      File.Delete(path + "-app");
+      File.Delete(path + "-hub");
     }
 
     public class Recorder : DispatchProxy
