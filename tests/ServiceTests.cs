@@ -31,8 +31,8 @@ namespace QuareNex.Tests
       {
         hub.Connect(new[] { "ATTACHED hub1 50 50 4 1.0 1.0" }, "INPUT hub1 50 4 0 1 0 0");
         var services = hub.App.ServiceWrapper;
-        services.ChangeColor("hub1", "50", "{\"R\": 1, \"G\": 0.5, \"B\": 0, \"A\": 1}");
-        hub.Expect("OUTPUT hub1 50 FF7F00");
+        services.ChangeColor("hub1", "50", "{\"R\": 1, \"G\": 0.0392, \"B\": 0, \"A\": 1}");
+        hub.Expect("OUTPUT hub1 50 FF0A00");
         Assert.Equal(1.0, (double)hub.Next("DidUpdateColor")["NewColor"]["R"]);
         services.ChangeColorIndex("hub1", "50", "5");
         hub.Expect("OUTPUT hub1 50 05");

@@ -473,10 +473,10 @@ namespace QuareNex.Wrapper.Helpers
                 // The cast to byte is unchecked by default, so a fraction above 1 or below 0 wraps
                 // instead of clamping, e.g. 1.2 gives 306, stored as 50. A NaN or very large input
                 // yields an unspecified byte rather than an error.
-                var nullableColor = Color.FromArgb((byte) (Convert.ToDouble(color["A"])*255),
-                    (byte) (Convert.ToDouble(color["R"])*255),
-                    (byte) (Convert.ToDouble(color["G"])*255),
-                    (byte) (Convert.ToDouble(color["B"])*255));
+                var nullableColor = Color.FromArgb((byte) Math.Round(Convert.ToDouble(color["A"])*255),
+                    (byte) Math.Round(Convert.ToDouble(color["R"])*255),
+                    (byte) Math.Round(Convert.ToDouble(color["G"])*255),
+                    (byte) Math.Round(Convert.ToDouble(color["B"])*255));
 
                 return nullableColor;
             }
