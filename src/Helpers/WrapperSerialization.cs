@@ -38,7 +38,7 @@ namespace QuareNex.Wrapper.Helpers
                 {"ConnectedState", (int)device.ConnectState},
                 {"Category", (int)device.Category},
                 {"SupportedFunctions", (int)device.SupportedFunctions},
-                {"LastConnectedNetworkId", (int)device.LastConnectedNetworkId}
+                {"LastConnectedNetworkId", device.LastConnectedNetworkId}
             };
             return deviceDictionary;
         }
@@ -132,12 +132,11 @@ namespace QuareNex.Wrapper.Helpers
         {
             if (onlyBasicInfo)
             {
-                var onlyIdAndNameDictionary = new Dictionary<string, object>()
+                return new Dictionary<string, object>()
                 {
 					{ "DeviceID", service.Device.DeviceId },
                     { "ConnectID", service.ConnectInfo.ConnectId }
                 };
-                return onlyIdAndNameDictionary;
             }
             var dictionary = new Dictionary<string, object>()
             {
@@ -473,12 +472,10 @@ namespace QuareNex.Wrapper.Helpers
                 // The cast to byte is unchecked by default, so a fraction above 1 or below 0 wraps
                 // instead of clamping, e.g. 1.2 gives 306, stored as 50. A NaN or very large input
                 // yields an unspecified byte rather than an error.
-                var nullableColor = Color.FromArgb((byte) Math.Round(Convert.ToDouble(color["A"])*255),
+                return Color.FromArgb((byte) Math.Round(Convert.ToDouble(color["A"])*255),
                     (byte) Math.Round(Convert.ToDouble(color["R"])*255),
                     (byte) Math.Round(Convert.ToDouble(color["G"])*255),
                     (byte) Math.Round(Convert.ToDouble(color["B"])*255));
-
-                return nullableColor;
             }
             catch (Exception ex)
             {
