@@ -46,13 +46,12 @@ namespace QuareNex.Wrapper
       // makes UnityInvoker throw.
       Wrapper.UnityInvoker.UnityDispatcher = unityDispatcher;
 
-      var wrappedLogger = new Wrapper.LoggerWrapper();
-      LoggerWrapper = wrappedLogger;
+      LoggerWrapper = new Wrapper.LoggerWrapper();
       // Passing -debugBLE on the command line raises logging to Verbose; otherwise the logger
       // keeps its own level.
       if (Environment.GetCommandLineArgs().Contains("-debugBLE"))
       {
-        wrappedLogger.SetLogLevel((int)LoggerLevel.Verbose);
+        LoggerWrapper.SetLogLevel((int)LoggerLevel.Verbose);
       }
 
       // Device and service wrappers take this manager and find hubs through it, so it has to be

@@ -22,7 +22,7 @@ namespace QuareNex.Wrapper.Wrapper
     private readonly WrapperSerialization wrapperSerialization;
     #endregion
 
-    #region Contructors
+    #region Constructors
 
     public DeviceWrapper(IDeviceManagerWrapperImpl managerWrapper, WrapperSerialization serialization)
     {
